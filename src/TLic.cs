@@ -102,14 +102,13 @@ namespace PririVan
             byte[] keyarray = ASCIIEncoding.ASCII.GetBytes(addpadding());
             byte[] ivarray = ASCIIEncoding.ASCII.GetBytes(IV);
             byte[] v_input_bytes = ASCIIEncoding.ASCII.GetBytes(inp);
-            byte[] v_ciphertext_bytes = new byte[0];
             TripleDES tdes = TripleDES.Create();
             tdes.IV = ivarray;
             tdes.Key = keyarray;
             tdes.Mode = CipherMode.CBC;
             tdes.Padding = PaddingMode.Zeros;
             ICryptoTransform ct = tdes.CreateEncryptor();
-            v_ciphertext_bytes = ct.TransformFinalBlock(v_input_bytes, 0, v_input_bytes.Length);
+            byte[] v_ciphertext_bytes = ct.TransformFinalBlock(v_input_bytes, 0, v_input_bytes.Length);
             return Bin2Hex(v_ciphertext_bytes);
         }
 
